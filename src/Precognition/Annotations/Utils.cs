@@ -1,0 +1,51 @@
+using System;
+
+namespace Precognition.Annotations
+{
+    public enum AssertionConditionType
+    {
+        IS_TRUE = 0,
+        IS_FALSE = 1,
+        IS_NULL = 2,
+        IS_NOT_NULL = 3,
+    }
+
+    [Flags]
+    public enum CollectionAccessType
+    {
+        None = 0,
+        Read = 1,
+        ModifyExistingContent = 2,
+        /// <summary>
+        /// Includes ModifyExistingContent, so checking that flag also matches UpdatedContent.
+        /// </summary>
+        UpdatedContent = ModifyExistingContent | 4,
+    }
+
+    [Flags]
+    public enum ImplicitUseKindFlags
+    {
+        /// <summary>
+        /// Declared before its parts but still equals 7: Access, Assign and fixed-signature
+        /// instantiation.
+        /// </summary>
+        Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
+        Access = 1,
+        Assign = 2,
+        InstantiatedWithFixedConstructorSignature = 4,
+        InstantiatedNoFixedConstructorSignature = 8,
+    }
+
+    [Flags]
+    public enum ImplicitUseTargetFlags
+    {
+        Default = Itself,
+        Itself = 1,
+        Members = 2,
+        WithInheritors = 4,
+        /// <summary>
+        /// Combines Itself and Members.
+        /// </summary>
+        WithMembers = Itself | Members,
+    }
+}
