@@ -1,7 +1,6 @@
 using Precognition.ViewModels;
 using System.Linq;
 using System.Windows.Controls;
-using Wrapper;
 
 namespace Precognition
 {

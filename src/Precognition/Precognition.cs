@@ -1,12 +1,10 @@
 using Dialogs;
 using LiveCharts;
 using LiveCharts.Configurations;
-using LiveCharts.Defaults;
 using LiveCharts.Wpf;
 using Microsoft.Win32;
 using Precognition.Annotations;
 using Precognition.Common;
-using Precognition.ScientificDataSet;
 using Precognition.ViewModels;
 using System;
 using System.AddIn;
