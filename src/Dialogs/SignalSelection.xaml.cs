@@ -1,7 +1,6 @@
 using LiveCharts;
 using LiveCharts.Configurations;
 using LiveCharts.Wpf;
-using Precognition.ScientificDataSet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +30,6 @@ namespace Dialogs
             Model = new SignalSelectionModel(time);
 
             InitializeComponent();
-            DataContext = Model;
 
             // Hover and tooltips are off so a press near an edge only starts a drag.
             SignalChart.Hoverable = false;
@@ -61,6 +59,8 @@ namespace Dialogs
             }
             // Assign to model
             Model.SignalCollection[0].Values = SignalCollection;
+            // Set once the series exist, since the chart's Series binding reads them only then.
+            DataContext = Model;
 
             // Sets X axis range from zero to the last time value
             SignalChart.AxisX[0].MinValue = (double)0.0;

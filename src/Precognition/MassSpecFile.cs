@@ -378,5 +378,26 @@ namespace Precognition
             }
             return totalBeam;
         }
+
+        ///<summary>
+        ///Fill BaselineStats and PeakStats for every channel of DwellTimes from the samples whose
+        ///time lies within the baseline and the signal range
+        ///</summary>
+        public void CalculateStats(double blStart, double blEnd, double sigStart, double sigEnd)
+        {
+            // twoSD is twice the sample standard deviation of the samples within the range
+            Func<string, double, double, SignalStats> rangeStats = (c, start, end) =>
+            {
+                var samples = Data[c].Where((v, i) => Data["Time"][i] >= start && Data["Time"][i] <= end).ToList();
+                double mean = samples.Average();
+                double variance = samples.Sum(v => (v - mean) * (v - mean)) / (samples.Count - 1);
+                return new SignalStats { mean = mean, twoSD = 2 * Math.Sqrt(variance), N = samples.Count };
+            };
+            foreach (string c in DwellTimes.Keys)
+            {
+                BaselineStats[c] = rangeStats(c, blStart, blEnd);
+                PeakStats[c] = rangeStats(c, sigStart, sigEnd);
+            }
+        }
     }
 }
