@@ -8,10 +8,9 @@ namespace Precognition
     public class Helpers
     {
         /// <summary>
-        /// Each access builds a new Random; with time-based seeding, calls close together can
-        /// return the same sequence.
+        /// One shared Random, so the random waits of one conversion differ.
         /// </summary>
-        private static Random rng { get { return new Random(); } }
+        private static Random rng { get; } = new Random();
         /// <summary>
         /// CellPoint exposes lowercase x/y; other types are read through dynamic X/Y. A type
         /// without those members fails at runtime.

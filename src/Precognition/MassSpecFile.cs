@@ -163,16 +163,18 @@ namespace Precognition
                 reader.Read();
                 reader.ReadHeader();
                 var records = reader.GetRecords<dynamic>().ToList();
+                // Arrays hold the time-frame records only; the dwell footer has an empty Time.
+                int frames = records.Count(r => ((IDictionary<string, object>)r)["Time"].ToString() != "");
                 for (int f = 0; f < reader.HeaderRecord.Count(); f++)
                 {
                     if (reader.HeaderRecord[f] != "")
                     {
-                        // Arrays are sized to the record count, which includes the dwell footer,
-                        // so that slot stays zero in every channel.
-                        Data[reader.HeaderRecord[f]] = new double[records.Count()];
+                        // Keys are stripped the same way as in PrepareHeaderForMatch so that they
+                        // match the record keys used below.
+                        Data[Regex.Replace(reader.HeaderRecord[f], @"\s|\[|\]", string.Empty)] = new double[frames];
                     }
                 }
-                double[] totalBeam = new double[records.Count()];
+                double[] totalBeam = new double[frames];
                 for (int t = 0; t < records.Count(); t++)
                 {
                     //push ExpandoObject into IDictionary<string, object>
@@ -370,9 +372,8 @@ namespace Precognition
                 double sum = 0.0;
                 foreach (string c in Data.Keys)
                 {
-                    // Every column except Time is summed, so if TotalBeam is already in Data it is
-                    // counted again.
-                    sum += c == "Time" ? 0.0 : Data[c][d];
+                    // Every channel is summed; Time and the stored TotalBeam column are left out.
+                    sum += c == "Time" || c == "TotalBeam" ? 0.0 : Data[c][d];
                 }
                 totalBeam[d] = sum;
             }
