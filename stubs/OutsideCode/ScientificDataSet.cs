@@ -9,7 +9,7 @@ namespace Microsoft.Research.Science.Data
 {
     public class DataSetUri
     {
-        public string FilePath { get; private set; }
+        internal string FilePath { get; private set; }
 
         public static DataSetUri Create(string uri)
         {
