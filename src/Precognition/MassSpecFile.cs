@@ -386,10 +386,11 @@ namespace Precognition
         ///</summary>
         public void CalculateStats(double blStart, double blEnd, double sigStart, double sigEnd)
         {
+            double[] time = Data["Time"];
             // twoSD is twice the sample standard deviation of the samples within the range
             Func<string, double, double, SignalStats> rangeStats = (c, start, end) =>
             {
-                var samples = Data[c].Where((v, i) => Data["Time"][i] >= start && Data["Time"][i] <= end).ToList();
+                var samples = Data[c].Where((v, i) => time[i] >= start && time[i] <= end).ToList();
                 double mean = samples.Average();
                 double variance = samples.Sum(v => (v - mean) * (v - mean)) / (samples.Count - 1);
                 return new SignalStats { mean = mean, twoSD = 2 * Math.Sqrt(variance), N = samples.Count };
