@@ -35,14 +35,6 @@ namespace Microsoft.Research.Science.Data
         {
             get { return new Variable(_path, name); }
         }
-
-        internal static void Check(int status)
-        {
-            if (status != 0)
-            {
-                throw new InvalidOperationException("NetCDF error " + status);
-            }
-        }
     }
 
     public class Variable
@@ -62,21 +54,21 @@ namespace Microsoft.Research.Science.Data
         public Array GetData()
         {
             int ncid, varid, ndims;
-            DataSet.Check(NetCdf.nc_open(_path, 0, out ncid));
+            NetCdf.Check(NetCdf.nc_open(_path, 0, out ncid));
             try
             {
-                DataSet.Check(NetCdf.nc_inq_varid(ncid, _name, out varid));
-                DataSet.Check(NetCdf.nc_inq_varndims(ncid, varid, out ndims));
+                NetCdf.Check(NetCdf.nc_inq_varid(ncid, _name, out varid));
+                NetCdf.Check(NetCdf.nc_inq_varndims(ncid, varid, out ndims));
                 var dimids = new int[ndims];
-                DataSet.Check(NetCdf.nc_inq_vardimid(ncid, varid, dimids));
+                NetCdf.Check(NetCdf.nc_inq_vardimid(ncid, varid, dimids));
                 var lengths = dimids.Select(d =>
                 {
                     IntPtr len;
-                    DataSet.Check(NetCdf.nc_inq_dimlen(ncid, d, out len));
+                    NetCdf.Check(NetCdf.nc_inq_dimlen(ncid, d, out len));
                     return (int)len;
                 }).ToArray();
                 var values = new double[lengths.Aggregate(1, (a, b) => a * b)];
-                DataSet.Check(NetCdf.nc_get_var_double(ncid, varid, values));
+                NetCdf.Check(NetCdf.nc_get_var_double(ncid, varid, values));
                 if (ndims < 2)
                 {
                     return values;
@@ -94,6 +86,14 @@ namespace Microsoft.Research.Science.Data
 
     internal static class NetCdf
     {
+        internal static void Check(int status)
+        {
+            if (status != 0)
+            {
+                throw new InvalidOperationException("NetCDF error " + status);
+            }
+        }
+
         [DllImport("netcdf")] internal static extern int nc_open(string path, int mode, out int ncid);
         [DllImport("netcdf")] internal static extern int nc_close(int ncid);
         [DllImport("netcdf")] internal static extern int nc_inq_varid(int ncid, string name, out int varid);
