@@ -93,7 +93,8 @@ namespace Dialogs
             });
 
             // A press within 2 time units of an edge grabs it; zoom and pan are then turned off so
-            // the drag moves the edge and not the view.
+            // the drag moves the edge and not the view, and the mouse is captured so the release is
+            // seen even outside the chart.
             SignalChart.MouseLeftButtonDown += (sender, e) =>
             {
                 System.Windows.Point point = SignalChart.ConvertToChartValues(e.GetPosition(SignalChart));
@@ -103,12 +104,14 @@ namespace Dialogs
                 {
                     SignalChart.Zoom = ZoomingOptions.None;
                     SignalChart.Pan = PanningOptions.Unset;
+                    SignalChart.CaptureMouse();
                 }
             };
             // Releasing always drops the edge and restores X zoom and pan, even if no edge was
             // grabbed.
             SignalChart.MouseLeftButtonUp += (sender, e) =>
             {
+                SignalChart.ReleaseMouseCapture();
                 Model.ActiveEdge = SignalSelectionModel.Edge.None;
                 SignalChart.Zoom = ZoomingOptions.X;
                 SignalChart.Pan = PanningOptions.X;
