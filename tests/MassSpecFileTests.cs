@@ -80,6 +80,7 @@ namespace Precognition.Tests
         public void ReadsPerkinElmerNetCdfFile()
         {
             var file = new MassSpecFile(DataFile("pe.nc"));
+            Assert.Equal(InstrumentType.PerkinElmer, file.MassSpecType);
             Assert.Equal(new[] { 0, 0.05, 0.1 }, file.Data["Time"]);
             Assert.Equal(new[] { 1.0, 3, 5 }, file.Data["m7"]);
             Assert.Equal(new[] { 2.0, 4, 6 }, file.Data["m23"]);

@@ -79,8 +79,10 @@ namespace Precognition
         ///</summary>
         public void ReadPENetCDF(string file_path)
         {
-            // Open dataset read-only and output some properties
-            var ds = Microsoft.Research.Science.Data.DataSet.Open(Microsoft.Research.Science.Data.DataSetUri.Create("msds:nc?file=" + file_path));
+            MassSpecType = InstrumentType.PerkinElmer;
+            // Open dataset read-only and output some properties; it is disposed when this method
+            // returns, which releases the file
+            using var ds = Microsoft.Research.Science.Data.DataSet.Open(Microsoft.Research.Science.Data.DataSetUri.Create("msds:nc?file=" + file_path));
             Console.WriteLine("Using NetCDF: " + ds.GetType() + ds);
             var masses = new List<string>();
             // Retrieve all masses from the file and

@@ -17,7 +17,7 @@ namespace Microsoft.Research.Science.Data
         }
     }
 
-    public class DataSet
+    public class DataSet : IDisposable
     {
         private readonly string _path;
 
@@ -34,6 +34,13 @@ namespace Microsoft.Research.Science.Data
         public Variable this[string name]
         {
             get { return new Variable(_path, name); }
+        }
+
+        /// <summary>
+        /// Each read opens and closes the file itself, so no handle is left to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
