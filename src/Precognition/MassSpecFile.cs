@@ -298,43 +298,43 @@ namespace Precognition
             }
 
             //Acquisition Method file sits in the same folder as the data file (AcqMethod.xml)
-            string acqAppFile = Regex.Replace(file_path, @"\\([\w,\s-]+\.[A-Za-z]{3})$", @"\AcqMethod.xml");
-            if (File.Exists(acqAppFile))
+            string acqMethodFile = Regex.Replace(file_path, @"\\([\w,\s-]+\.[A-Za-z]{3})$", @"\AcqMethod.xml");
+            if (File.Exists(acqMethodFile))
             {
-                //check for dwell time stored in channel name
-                bool foundDwellTime = false;
+                //check for a selected mass stored in channel name
+                bool foundSelectedMass = false;
                 foreach (string key in Data.Keys)
                 {
                     // A channel name containing "->" shows the method recorded a selected mass, so
                     // the dwell lookup keys must be built in that same form.
                     if (key.Contains("->"))
                     {
-                        foundDwellTime = true;
+                        foundSelectedMass = true;
                     }
                 }
                 Dictionary<string, double> dwellDct = new Dictionary<string, double>();
                 string ns = "{Acquisition}";
-                var xdoc = XDocument.Load(acqAppFile);
+                var xdoc = XDocument.Load(acqMethodFile);
                 foreach (var group in xdoc.Element(ns + "AcquisitionDataSet").Elements(ns + "IcpmsElement"))
                 {
                     string element = (string)group.Element(ns + "ElementName");
-                    string massSelected = (string)group.Element(ns + "MZ");
+                    string mass = (string)group.Element(ns + "MZ");
                     //Selected only
-                    string selectedIntegration = "";
-                    if (foundDwellTime)
+                    string selectedMass = "";
+                    if (foundSelectedMass)
                     {
-                        selectedIntegration = (string)group.Element(ns + "SelectedMZ");
+                        selectedMass = (string)group.Element(ns + "SelectedMZ");
                     }
                     string integration = (string)group.Element(ns + "IntegrationTime");
-                    if (foundDwellTime)
+                    if (foundSelectedMass)
                     {
                         // Key format is element, selected mass, "->", then mass, and it must equal
                         // the stripped CSV header exactly to be found.
-                        dwellDct[element + selectedIntegration + "->" + massSelected] = Convert.ToDouble(integration);
+                        dwellDct[element + selectedMass + "->" + mass] = Convert.ToDouble(integration);
                     }
                     else
                     {
-                        dwellDct[element + massSelected] = Convert.ToDouble(integration);
+                        dwellDct[element + mass] = Convert.ToDouble(integration);
                     }
                 }
 
