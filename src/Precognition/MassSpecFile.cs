@@ -184,7 +184,7 @@ namespace Precognition
                     var keys = rec.Keys.ToList();
                     // A row with an empty Time field whose second field mentions dwell carries the
                     // per-channel settings as key=value pairs separated by semicolons.
-                    if (rec["Time"].ToString() == "" && rec[rec.Keys.ToList()[1]].ToString().Contains("dwell")) //reached end of timeframe records
+                    if (rec["Time"].ToString() == "" && rec[keys[1]].ToString().Contains("dwell")) //reached end of timeframe records
                     {
                         foreach (string i in keys)
                         {
@@ -209,7 +209,7 @@ namespace Precognition
                     {
                         for (int k = 0; k < rec.Keys.Count(); k++)
                         {
-                            string key = rec.Keys.ToList()[k];
+                            string key = keys[k];
                             if (key != "")
                             {
                                 double counts = Convert.ToDouble(rec[key]);
@@ -268,7 +268,7 @@ namespace Precognition
                     var keys = rec.Keys.ToList();
                     for (int k = 0; k < rec.Keys.Count(); k++)
                     {
-                        string key = rec.Keys.ToList()[k];
+                        string key = keys[k];
                         double counts = Convert.ToDouble(rec[key]);
                         Data[key][t] = counts;
                         //total beam doesn't have measured counts, only cumulative time
