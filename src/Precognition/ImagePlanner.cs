@@ -43,8 +43,7 @@ namespace Precognition
         /// <returns></returns>
         public IList<FrameworkElement> GetAddInUis()
         {
-            IList<FrameworkElement> fel = new List<FrameworkElement> { MainUIContainer };
-            return fel;
+            return new List<FrameworkElement> { MainUIContainer };
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace Precognition
         /// <returns></returns>
         public IList<string> GetUiNames()
         {
-            IList<string> elementNames = new List<string> { "Precognition" };
-            return elementNames;
+            return new List<string> { "Precognition" };
         }
 
         /// <summary>
