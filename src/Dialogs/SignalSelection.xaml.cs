@@ -41,7 +41,7 @@ namespace Dialogs
                     new LineSeries{
                         // Maps each Point straight to chart coordinates, so the series values can
                         // be plain WPF Points holding time and intensity.
-                        Configuration = new CartesianMapper<System.Windows.Point>() // Specify axix configuration
+                        Configuration = new CartesianMapper<System.Windows.Point>() // Specify axis configuration
                                                         .X(point => point.X)
                                                         .Y(point => point.Y),
                         Fill = new SolidColorBrush(Color.FromArgb(0, 0, 0, 0)),
@@ -51,23 +51,23 @@ namespace Dialogs
                 };
 
             // Converts intensity list to chart values for every time 
-            var SignalCollection = new ChartValues<System.Windows.Point>();
+            var signalValues = new ChartValues<System.Windows.Point>();
             for (int i = 0; i < totalBeam.Length; i++)
             {
                 System.Windows.Point p = new System.Windows.Point { X = time[i], Y = totalBeam[i] };
-                SignalCollection.Add(p);
+                signalValues.Add(p);
             }
             // Assign to model
-            Model.SignalCollection[0].Values = SignalCollection;
+            Model.SignalCollection[0].Values = signalValues;
             // Set once the series exist, since the chart's Series binding reads them only then.
             DataContext = Model;
 
             // Sets X axis range from zero to the last time value
-            SignalChart.AxisX[0].MinValue = (double)0.0;
+            SignalChart.AxisX[0].MinValue = 0.0;
             SignalChart.AxisX[0].MaxValue = time[time.Length - 1];
 
             // Sets Y axis range from zero to the max of intensity series
-            SignalChart.AxisY[0].MinValue = (double)0.0;
+            SignalChart.AxisY[0].MinValue = 0.0;
             // Max throws on an empty totalBeam, so the dialog needs at least one sample.
             SignalChart.AxisY[0].MaxValue = totalBeam.Max();
 
